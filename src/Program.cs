@@ -50,13 +50,11 @@ namespace RonDel_25
                 Write.LineLog("Mit Unterverzeichnissen");
                 if (Settings.UseDirectoryTime)
                 {
-                    // The option shown in brackets is "-is", while the help text names the
-                    // matching switch "-id".
-                    Write.LineLog("- benutze Verzeichnis Zeit [-is]");
+                    Write.LineLog("- benutze Verzeichnis Zeit [-id]");
                 }
                 else
                 {
-                    Write.LineLog("- ignoriere Verzeichnis Zeit [!-is]");
+                    Write.LineLog("- ignoriere Verzeichnis Zeit [!-id]");
                 }
                 if (Settings.DeleteEmptyDirectories)
                 {

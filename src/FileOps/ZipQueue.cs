@@ -137,7 +137,7 @@ internal class ZipQueue
 
                     // Datei zur ZIP hinzufügen
 
-                    archive.CreateEntryFromFile(fullFilePath, fullFilePath.Replace(baseDir + "\\", ""));
+                    archive.CreateEntryFromFile(fullFilePath, fullFilePath.Replace(baseDir + Path.DirectorySeparatorChar, ""));
                     fileSet.Add(fullFilePath);
                     status[0]++;
                 }
