@@ -66,14 +66,14 @@ internal class ScanParameters
         DirectoryExclusionMasks = a["xd"];
 
         // Zeitfilter: Mindestalter in Tagen
-        string? timeOption = null;
-        if (a.IsSet("create")) { TimeType = TimeTypeEnum.Create; timeOption = "create"; }
-        else if (a.IsSet("write")) { TimeType = TimeTypeEnum.Write; timeOption = "write"; }
-        else if (a.IsSet("access")) { TimeType = TimeTypeEnum.Access; timeOption = "access"; }
-        else if (a.IsSet("all")) { TimeType = TimeTypeEnum.All; timeOption = "all"; }
-        else if (a.IsSet("a")) { TimeType = TimeTypeEnum.All; timeOption = "a"; }
-        if (timeOption != null)
-            MaxTime = DateTime.Now.AddDays(-a.GetFirstInt(timeOption));
+        foreach (var (option, type) in new[] { ("create", TimeTypeEnum.Create), ("write", TimeTypeEnum.Write),
+                     ("access", TimeTypeEnum.Access), ("all", TimeTypeEnum.All), ("a", TimeTypeEnum.All) })
+            if (a.IsSet(option))
+            {
+                TimeType = type;
+                MaxTime = DateTime.Now.AddDays(-a.GetFirstInt(option));
+                break;
+            }
 
         LeaveRest = a.GetFirstInt("rest");
         WithSubdirectories = a.IsSet("s");
