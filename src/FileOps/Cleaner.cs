@@ -208,7 +208,8 @@ internal class Cleaner
     /// </summary>
     private void ScanDir(DirectoryInfo dir, bool onTop = false)
     {
-        // Dateien im aktuellen Verzeichnis scannen
+        // Dateien im aktuellen Verzeichnis scannen, jede nur einmal, auch wenn mehrere Masken sie treffen
+        var found = new HashSet<string>();
         foreach (var searchMask in Program.Settings.FileMasks)
             foreach (var file in dir.GetFiles(searchMask))
             {
@@ -218,7 +219,7 @@ internal class Cleaner
                 if (onTop)
                     matchMasks.Add("*.old.zip");
 
-                if (!FileSystemHelper.MatchesAnyWildcard(file.Name, matchMasks))
+                if (!FileSystemHelper.MatchesAnyWildcard(file.Name, matchMasks) && found.Add(file.FullName))
                     _files.Add(new FileEntry(file));
             }
 

@@ -75,7 +75,7 @@ public class JobTests : IDisposable
         File("d/alt.log", 40);
         File("d/sicher.txt", 40);
 
-        RonDel("d", "*.txt", "-write", "10", "-xf", "sicher*", "-rest", "2");
+        RonDel("d", "*.txt", "alt*.txt", "-write", "10", "-xf", "sicher*", "-rest", "2");
 
         Assert.False(Exists("d/alt1.txt"));
         Assert.False(Exists("d/alt2.txt"));
