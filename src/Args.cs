@@ -68,13 +68,12 @@ namespace RonDel_25
         /// <returns>true - wenn ein optionaler Parameter</returns>
         static bool ReadIsOpt(string l)
         {
-            // An empty argument has no first character, so Substring(0, 1) throws on it.
-            if (l.Substring(0, 1) == "-")
+            if (l.StartsWith('-'))
                 return true;
 
             // A leading slash also counts as an option, so an absolute Unix path given as a value
             // would be read as an option name.
-            if (l.Substring(0, 1) == "/")
+            if (l.StartsWith('/'))
                 return true;
 
             return false;
