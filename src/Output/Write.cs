@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace RonDel_25.Output;
@@ -30,7 +31,8 @@ internal static class Write
     static Write()
     {
         // Old logs are pruned on a pool thread the first time Write is used, so a short run can
-        // end before pruning has finished.
+        // end before pruning has finished. Line and LogInsert are synchronized, so its error
+        // messages do not clash with the main thread's output.
         System.Threading.ThreadPool.QueueUserWorkItem(clean => { LogClean(); });
     }
 
@@ -97,6 +99,7 @@ internal static class Write
     /// <param name="o">Newline am Ende</param>
     /// <param name="doAllBefore">Cursor vorher an den Zeilenanfang setzen</param>
     /// <param name="doAllAfter">Zeilen mit Leerzeichen bis zum Ende des Terminals auffüllen</param>
+    [MethodImpl(MethodImplOptions.Synchronized)]
     public static void Line(string p, ConsoleColor l, ConsoleColor? m = null, bool n = true, bool o = true, bool doAllBefore = false, bool doAllAfter = false)
     {
 
@@ -124,6 +127,7 @@ internal static class Write
     /// <param name="o">Newline am Ende</param>
     /// <param name="doAllBefore">Cursor vorher an den Zeilenanfang setzen</param>
     /// <param name="doAllAfter">Zeilen mit Leerzeichen bis zum Ende des Terminals auffüllen</param>
+    [MethodImpl(MethodImplOptions.Synchronized)]
     public static void Line(string p, bool n = true, bool o = true, bool doAllBefore = false, bool doAllAfter = false)
     {
         // Console.CursorLeft fails when output is redirected, so every Line call assumes a real
@@ -248,6 +252,7 @@ internal static class Write
     /// <summary>
     /// LogConsole and consoleColor are never used; this method writes only to the log file.
     /// </summary>
+    [MethodImpl(MethodImplOptions.Synchronized)]
     public static void LogInsert(string l, bool LogConsole = true, System.ConsoleColor? consoleColor = null)
     {
         try
