@@ -92,98 +92,104 @@ internal class ZipQueue
         // Kopie der zip-Datei erstellen
         var zipFilePathTemp = Path.GetTempFileName();
 
-        // Prüfen, ob die Zieldatei bereits existiert
+        try
+        {
+            // Prüfen, ob die Zieldatei bereits existiert
 
-        ZipArchiveMode zipMode;
-        if (File.Exists(zipFilePath))
-        {
-            zipMode = ZipArchiveMode.Update; // Erweitern
-            Write.LineLog($"Erweitere {zipFilePath} für {filesToZip.Count()} Dateien.");
-            File.Copy(zipFilePath, zipFilePathTemp, true);
-        }
-        else
-        {
-            zipMode = ZipArchiveMode.Create; // Neu erstellen
-            Write.LineLog($"Erstelle  {zipFilePath} für {filesToZip.Count()} Dateien.");
-            try
+            ZipArchiveMode zipMode;
+            if (File.Exists(zipFilePath))
             {
-                // ZipFile.Open in Create mode needs the path free, while GetTempFileName has
-                // already created an empty file there.
-                File.Delete(zipFilePathTemp);
+                zipMode = ZipArchiveMode.Update; // Erweitern
+                Write.LineLog($"Erweitere {zipFilePath} für {filesToZip.Count()} Dateien.");
+                File.Copy(zipFilePath, zipFilePathTemp, true);
             }
-            catch (Exception)
+            else
             {
-            }
-        }
-
-        var status = new[] { 0, 0, 0, 0 };
-
-        var fileSet = new List<string>();
-
-        // ZIP-Datei öffnen (Update, falls existent, sonst Erstellung)
-        using (var archive = System.IO.Compression.ZipFile.Open(zipFilePathTemp, zipMode))
-        {
-            foreach (var fileToZip in filesToZip)
+                zipMode = ZipArchiveMode.Create; // Neu erstellen
+                Write.LineLog($"Erstelle  {zipFilePath} für {filesToZip.Count()} Dateien.");
                 try
                 {
-                    var fullFilePath = Path.GetFullPath(fileToZip);
-
-                    // Prüfen ob File noch vorhanden ist... wenn nicht continue...
-                    if (!File.Exists(fullFilePath))
-                    {
-                        Console.WriteLine("  " + fullFilePath + " nicht gefunden.");
-                        continue;
-                    }
-
-                    // Datei zur ZIP hinzufügen
-
-                    archive.CreateEntryFromFile(fullFilePath, fullFilePath.Replace(baseDir + Path.DirectorySeparatorChar, ""));
-                    fileSet.Add(fullFilePath);
-                    status[0]++;
-                }
-                catch (Exception e)
-                {
-                    // Locked files are told apart by the message text only, which depends on the
-                    // exception message wording.
-                    if (e.Message.Contains("used by another process"))
-                    {
-                        Write.LogInsert("IN BENUTZUNG: " + fileToZip);
-                        status[1]++;
-                    }
-                    else
-                    {
-                        Write.Error(e.Message);
-                        status[2]++;
-                    }
-                }
-        }
-
-        // Kopiere temporäre Datei an die endgültige Position
-        File.Copy(zipFilePathTemp, zipFilePath, true);
-        // Lösche temporäre zip-Datei
-        File.Delete(zipFilePathTemp);
-
-
-        // Lösche Originaldateien, falls gewünscht
-        if (deleteAfterSuccess)
-            foreach (var file in fileSet)
-                try
-                {
-                    File.Delete(file);
+                    // ZipFile.Open in Create mode needs the path free, while GetTempFileName has
+                    // already created an empty file there.
+                    File.Delete(zipFilePathTemp);
                 }
                 catch (Exception)
                 {
-                    if (Program.Settings.Verbose)
-                        Write.Error(file + " archiviert, kann nicht löschen.");
-                    else
-                        Write.LogInsert("ZIP-No-Delete: " + file);
-
-                    status[3]++;
                 }
+            }
+
+            var status = new[] { 0, 0, 0, 0 };
+
+            var fileSet = new List<string>();
+
+            // ZIP-Datei öffnen (Update, falls existent, sonst Erstellung)
+            using (var archive = System.IO.Compression.ZipFile.Open(zipFilePathTemp, zipMode))
+            {
+                foreach (var fileToZip in filesToZip)
+                    try
+                    {
+                        var fullFilePath = Path.GetFullPath(fileToZip);
+
+                        // Prüfen ob File noch vorhanden ist... wenn nicht continue...
+                        if (!File.Exists(fullFilePath))
+                        {
+                            Console.WriteLine("  " + fullFilePath + " nicht gefunden.");
+                            continue;
+                        }
+
+                        // Datei zur ZIP hinzufügen
+
+                        archive.CreateEntryFromFile(fullFilePath, fullFilePath.Replace(baseDir + Path.DirectorySeparatorChar, ""));
+                        fileSet.Add(fullFilePath);
+                        status[0]++;
+                    }
+                    catch (Exception e)
+                    {
+                        // Locked files are told apart by the message text only, which depends on the
+                        // exception message wording.
+                        if (e.Message.Contains("used by another process"))
+                        {
+                            Write.LogInsert("IN BENUTZUNG: " + fileToZip);
+                            status[1]++;
+                        }
+                        else
+                        {
+                            Write.Error(e.Message);
+                            status[2]++;
+                        }
+                    }
+            }
+
+            // Kopiere temporäre Datei an die endgültige Position
+            File.Copy(zipFilePathTemp, zipFilePath, true);
 
 
-        // Erfolg oder Fehler zählen
-        return status;
+            // Lösche Originaldateien, falls gewünscht
+            if (deleteAfterSuccess)
+                foreach (var file in fileSet)
+                    try
+                    {
+                        File.Delete(file);
+                    }
+                    catch (Exception)
+                    {
+                        if (Program.Settings.Verbose)
+                            Write.Error(file + " archiviert, kann nicht löschen.");
+                        else
+                            Write.LogInsert("ZIP-No-Delete: " + file);
+
+                        status[3]++;
+                    }
+
+
+            // Erfolg oder Fehler zählen
+            return status;
+        }
+        finally
+        {
+            // Lösche temporäre zip-Datei, auch wenn das Archiv nicht gelesen oder zurückkopiert werden konnte
+            File.Delete(zipFilePathTemp);
+        }
     }
 
     public void ZipAll()
@@ -191,7 +197,17 @@ internal class ZipQueue
         var summary = new[] { 0, 0, 0, 0 };
         foreach (var item in zipQueueDictionary)
         {
-            var status = Zip(item.Key, item.Value);
+            int[] status;
+            try
+            {
+                status = Zip(item.Key, item.Value);
+            }
+            catch (Exception ex)
+            {
+                // Archiv gesperrt oder nicht beschreibbar: seine Dateien bleiben, die übrigen Archive werden verarbeitet
+                Write.Error(ex.Message);
+                status = [0, 0, item.Value.Count, 0];
+            }
 
             for (var c = 0; c < summary.Length; c++)
                 summary[c] += status[c];
