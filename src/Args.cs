@@ -36,7 +36,7 @@ namespace RonDel_25
 
             // Default Anhang .. erster Strich
 
-            string VE = "0";
+            string currentOption = "0";
             // Values before any option go to the key "0", so "RonDel C:\tmp *.log -s" stores the
             // path and mask under args["0"] and an empty list under "s".
             for (int i = 0; i < l.Count(); i++)
@@ -44,18 +44,18 @@ namespace RonDel_25
                 if (ReadIsOpt(l[i]))
                 {
                     // den Strich entfernen
-                    string l2 = l[i].Substring(1).Trim().ToLower();
+                    string option = l[i].Substring(1).Trim().ToLower();
                     // Registering the option with no value lets IsSet report flags such as "-s"
                     // that carry no values.
-                    AddValue(l2);
+                    AddValue(option);
                     // Later non-option entries attach to this option until the next one starts, so
                     // "-xf *.mp4 *.zip" gives args["xf"] two masks.
-                    VE = l2;
+                    currentOption = option;
                 }
                 else
                 {
                     // Den Wert anfügen an letztes gefundenes "-"
-                    AddValue(VE, l[i]);
+                    AddValue(currentOption, l[i]);
                 }
             }
         }
@@ -132,7 +132,6 @@ namespace RonDel_25
                     // stored.
                     return new List<string>();
                 }
-                ;
             }
         }
 
