@@ -33,7 +33,7 @@ internal static class Write
         // Old logs are pruned on a pool thread the first time Write is used, so a short run can
         // end before pruning has finished. Line and LogInsert are synchronized, so its error
         // messages do not clash with the main thread's output.
-        System.Threading.ThreadPool.QueueUserWorkItem(clean => { LogClean(); });
+        System.Threading.ThreadPool.QueueUserWorkItem(state => { LogClean(); });
     }
 
     /// <summary>
@@ -97,10 +97,10 @@ internal static class Write
     /// <param name="m">optionale Hintergrundfarbe</param>
     /// <param name="n">vorher neue Zeile, wenn der Cursor nicht am Zeilenanfang steht</param>
     /// <param name="o">Newline am Ende</param>
-    /// <param name="doAllBefore">Cursor vorher an den Zeilenanfang setzen</param>
-    /// <param name="doAllAfter">Zeilen mit Leerzeichen bis zum Ende des Terminals auffüllen</param>
+    /// <param name="fromLineStart">Cursor vorher an den Zeilenanfang setzen</param>
+    /// <param name="padToLineEnd">Zeilen mit Leerzeichen bis zum Ende des Terminals auffüllen</param>
     [MethodImpl(MethodImplOptions.Synchronized)]
-    public static void Line(string p, ConsoleColor l, ConsoleColor? m = null, bool n = true, bool o = true, bool doAllBefore = false, bool doAllAfter = false)
+    public static void Line(string p, ConsoleColor l, ConsoleColor? m = null, bool n = true, bool o = true, bool fromLineStart = false, bool padToLineEnd = false)
     {
 
         if (m == null)
@@ -113,7 +113,7 @@ internal static class Write
         }
         Console.ForegroundColor = l;
 
-        Line(p, n, o, doAllBefore, doAllAfter);
+        Line(p, n, o, fromLineStart, padToLineEnd);
         Console.ResetColor();
     }
 
@@ -125,10 +125,10 @@ internal static class Write
     /// <param name="p">String Mehrzeilige oder einzelne Ausgabe</param>
     /// <param name="n">vorher neue Zeile, wenn der Cursor nicht am Zeilenanfang steht</param>
     /// <param name="o">Newline am Ende</param>
-    /// <param name="doAllBefore">Cursor vorher an den Zeilenanfang setzen</param>
-    /// <param name="doAllAfter">Zeilen mit Leerzeichen bis zum Ende des Terminals auffüllen</param>
+    /// <param name="fromLineStart">Cursor vorher an den Zeilenanfang setzen</param>
+    /// <param name="padToLineEnd">Zeilen mit Leerzeichen bis zum Ende des Terminals auffüllen</param>
     [MethodImpl(MethodImplOptions.Synchronized)]
-    public static void Line(string p, bool n = true, bool o = true, bool doAllBefore = false, bool doAllAfter = false)
+    public static void Line(string p, bool n = true, bool o = true, bool fromLineStart = false, bool padToLineEnd = false)
     {
         // Console.CursorLeft fails when output is redirected, so every Line call assumes a real
         // console.
@@ -137,7 +137,7 @@ internal static class Write
             // Neue Zeile
             Console.WriteLine();
         }
-        if (doAllBefore)
+        if (fromLineStart)
         {
             Console.CursorLeft = 0;
         }
@@ -151,7 +151,7 @@ internal static class Write
         }
         for (int x = 0; x < l.Length - 1; x++)
         {
-            if (doAllAfter)
+            if (padToLineEnd)
             {
                 // The padding is measured from the current cursor column, so text that starts part
                 // way along a line is still filled to the same right edge.
@@ -163,7 +163,7 @@ internal static class Write
             }
         }
         var q = l[l.Length - 1];
-        if (doAllAfter) q = q.PadRight(Console.BufferWidth - BufferEnd - Console.CursorLeft);
+        if (padToLineEnd) q = q.PadRight(Console.BufferWidth - BufferEnd - Console.CursorLeft);
         if (o)
         {
             Console.WriteLine(q);
@@ -185,11 +185,11 @@ internal static class Write
     /// <param name="m">optionale Hintergrundfarbe</param>
     /// <param name="n">vorher neue Zeile, wenn der Cursor nicht am Zeilenanfang steht</param>
     /// <param name="o">Newline am Ende</param>
-    /// <param name="doAllBefore">Cursor vorher an den Zeilenanfang setzen</param>
-    /// <param name="doAllAfter">Zeilen mit Leerzeichen bis zum Ende des Terminals auffüllen</param>
-    public static void LineLog(string p, ConsoleColor l, ConsoleColor? m = null, bool n = true, bool o = true, bool doAllBefore = false, bool doAllAfter = false)
+    /// <param name="fromLineStart">Cursor vorher an den Zeilenanfang setzen</param>
+    /// <param name="padToLineEnd">Zeilen mit Leerzeichen bis zum Ende des Terminals auffüllen</param>
+    public static void LineLog(string p, ConsoleColor l, ConsoleColor? m = null, bool n = true, bool o = true, bool fromLineStart = false, bool padToLineEnd = false)
     {
-        Line(p, l, m, n, o, doAllBefore, doAllAfter);
+        Line(p, l, m, n, o, fromLineStart, padToLineEnd);
         LogInsert(p);
     }
 
@@ -201,11 +201,11 @@ internal static class Write
     /// <param name="p">String Mehrzeilige oder einzelne Ausgabe</param>
     /// <param name="n">vorher neue Zeile, wenn der Cursor nicht am Zeilenanfang steht</param>
     /// <param name="o">Newline am Ende</param>
-    /// <param name="doAllBefore">Cursor vorher an den Zeilenanfang setzen</param>
-    /// <param name="doAllAfter">Zeilen mit Leerzeichen bis zum Ende des Terminals auffüllen</param>
-    public static void LineLog(string p, bool n = true, bool o = true, bool doAllBefore = false, bool doAllAfter = false)
+    /// <param name="fromLineStart">Cursor vorher an den Zeilenanfang setzen</param>
+    /// <param name="padToLineEnd">Zeilen mit Leerzeichen bis zum Ende des Terminals auffüllen</param>
+    public static void LineLog(string p, bool n = true, bool o = true, bool fromLineStart = false, bool padToLineEnd = false)
     {
-        Line(p, n, o, doAllBefore, doAllAfter);
+        Line(p, n, o, fromLineStart, padToLineEnd);
         LogInsert(p);
     }
 
@@ -217,7 +217,7 @@ internal static class Write
             if (String.IsNullOrWhiteSpace(LogDir)) return;
             if (!Directory.Exists(LogDir)) return;
 
-            List<FileInfo> direct =
+            List<FileInfo> logFiles =
                 new DirectoryInfo(LogDir)
                 .GetFiles("*.log")
                 .OrderBy(o => o.LastWriteTime)
@@ -226,13 +226,13 @@ internal static class Write
 
             // The 100 newest logs are never touched; of the older ones, only files more than a day
             // old are deleted. With 130 logs, the 30 oldest are candidates.
-            for (int x = 0; x < direct.Count - 100; x++)
+            for (int x = 0; x < logFiles.Count - 100; x++)
             {
                 try
                 {
-                    if (direct[x].LastWriteTime < DateTime.Now.AddDays(-1))
+                    if (logFiles[x].LastWriteTime < DateTime.Now.AddDays(-1))
                     {
-                        direct[x].Delete();
+                        logFiles[x].Delete();
                     }
                 }
                 catch (Exception ex)
