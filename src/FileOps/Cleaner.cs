@@ -215,7 +215,7 @@ internal class Cleaner
             {
                 // Built per file so the added archive mask never leaks into the shared settings
                 // list.
-                var matchMasks = new List<string>(Program.Settings.FileExclusionMasks.ToArray());
+                var matchMasks = new List<string>(Program.Settings.FileExclusionMasks);
                 if (onTop)
                     matchMasks.Add("*.old.zip");
 
